@@ -21,6 +21,7 @@ namespace WpfApplication1
     {
         public COFDM()
         {
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             InitializeComponent();
             this.freq.IsEnabled = true;
             this.freq1400.IsEnabled = true;
