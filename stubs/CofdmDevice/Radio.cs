@@ -77,15 +77,14 @@ namespace CofdmDevice
 
         public Radio(bool mimo)
         {
+            unknown = mimo ? "MWRXDIV" : "MWMIMO";
             foreach (string line in Factory)
                 Answer("AT+" + line);
             if (mimo)
             {
-                settings.Remove("MWRXDIV");
                 settings["MWFREQ"] = "4";
                 settings["MWMIMO"] = "1,1";
             }
-            unknown = mimo ? "MWRXDIV" : "MWMIMO";
         }
 
         // The answer's lines to one command line, without the prompt.
