@@ -2148,11 +2148,11 @@ namespace WpfApplication1
                         channelbw.SelectedIndex = Convert.ToInt32(mc3.Groups["key3"].Value);
                         freq.SelectedIndex = Convert.ToInt32(mc5.Groups["key5"].Value) - 1;
                         freq_Copy.SelectedIndex = Convert.ToInt32(mc5.Groups["key5"].Value) - 1; //2016-12-28 
-                        freq1400.SelectedIndex = Convert.ToInt32(mc5.Groups["key5"].Value) - 28;
+                        freq1400.SelectedIndex = Math.Max(Convert.ToInt32(mc5.Groups["key5"].Value) - 28, -1);
                         dist.SelectedIndex = Convert.ToInt32(mc4.Groups["key4"].Value) / 1000 - 1;
                         rxtx.SelectedIndex = Convert.ToInt32(mc6.Groups["key6"].Value);
                         baud.SelectedIndex = Convert.ToInt32(mc7.Groups["key7"].Value);
-                        data_format.SelectedIndex = Convert.ToInt32(mc8.Groups["key8"].Value);
+                        data_format.SelectedIndex = Array.IndexOf(new int[] { 0, 2, 3 }, Convert.ToInt32(mc8.Groups["key8"].Value));
                         data_mode.SelectedIndex = Convert.ToInt32(mc81.Groups["key81"].Value);
                         init_process_en = false;
                         mc9 = null;
