@@ -292,6 +292,7 @@ namespace WpfApplication1
         private bool real_mimo = false;
 
         PrimS.Telnet.Client pddl_client = null;
+        SemaphoreSlim pddl_client_lock = new SemaphoreSlim(1, 1);
  
         FileStream log_fs = null;
         StreamWriter log_writer = null;
@@ -1763,6 +1764,8 @@ namespace WpfApplication1
         public async Task<string> Async(string command)
         {
             string str = null;
+            //one command and its reply at a time on the shared client
+            await pddl_client_lock.WaitAsync();
             try
             {
                 await pddl_client.WriteLine(command);
@@ -1771,6 +1774,10 @@ namespace WpfApplication1
             catch (Exception ex)
             {
                 str = "Cmd response error , help check what has happened .....\n" + ex.Message;
+            }
+            finally
+            {
+                pddl_client_lock.Release();
             }
             return str;
         }
