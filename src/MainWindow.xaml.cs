@@ -2167,6 +2167,7 @@ namespace WpfApplication1
                     catch (Exception ex)
                     {
                         configbox.AppendText(ex.Message+" in time -- "+init_disp_time);  //2016-12-28
+                        init_process_en = false;
                     }
                     output_1 = null;
                     output_11 = null;
