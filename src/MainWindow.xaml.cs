@@ -512,7 +512,7 @@ namespace WpfApplication1
             bool set_ip1_exist = false;
             bool set_ip2_exist = false;
 
-            if (ip_0.Length != 0)
+            if (Regex.IsMatch(ip_0, @"^\d{1,3}(\.\d{1,3}){3}$"))
             {
                 set_ip0_exist = true;
                 //prepare the DHCP server range in this IP range ....
