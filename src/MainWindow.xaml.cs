@@ -999,12 +999,15 @@ namespace WpfApplication1
                     else
                         configbox.AppendText("ERROR : Set the serial UDP data FAILED\n");
                 }
-                configbox.AppendText("Set serial character timeout value\n");
-                output = await Async("AT+MUSBCT=0," + ip_4);
-                if (Regex.IsMatch(output, "OK") == true)
-                    configbox.AppendText("OK : Set the serial character timeout value PASSED\n");
-                else
-                    configbox.AppendText("ERROR : Set the serial character timeout value FAILED\n");
+                if (set_ip4_exist)
+                {
+                    configbox.AppendText("Set serial character timeout value\n");
+                    output = await Async("AT+MUSBCT=0," + ip_4);
+                    if (Regex.IsMatch(output, "OK") == true)
+                        configbox.AppendText("OK : Set the serial character timeout value PASSED\n");
+                    else
+                        configbox.AppendText("ERROR : Set the serial character timeout value FAILED\n");
+                }
                 if (set_ip5_exist)
                 {
                     configbox.AppendText("Set serial max packet size\n");
