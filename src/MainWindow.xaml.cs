@@ -1660,7 +1660,10 @@ namespace WpfApplication1
             //save .....
             output = await Async("AT&W");
 
-            System.Windows.MessageBox.Show("INIT device is OK !!!!!  Now it will restart again.");
+            if (Regex.IsMatch(output, "OK") == true)
+                System.Windows.MessageBox.Show("INIT device is OK !!!!!  Now it will restart again.");
+            else
+                System.Windows.MessageBox.Show("ERROR : INIT device FAILED , the device did not save !!!!!  Now it will restart again.");
             System.Windows.Forms.Application.Restart();
             System.Windows.Application.Current.Shutdown();
             return;       
@@ -1740,7 +1743,10 @@ namespace WpfApplication1
             //save .....
             output = await Async("AT&W");
 
-            System.Windows.MessageBox.Show("INIT device is OK !!!!!  Now it will restart again.");
+            if (Regex.IsMatch(output, "OK") == true)
+                System.Windows.MessageBox.Show("INIT device is OK !!!!!  Now it will restart again.");
+            else
+                System.Windows.MessageBox.Show("ERROR : INIT device FAILED , the device did not save !!!!!  Now it will restart again.");
             System.Windows.Forms.Application.Restart();
             System.Windows.Application.Current.Shutdown();
             return;
