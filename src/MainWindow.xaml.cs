@@ -556,12 +556,9 @@ namespace WpfApplication1
 
                     log_fs.Close();
                 }
-                else
-                {
-                    StreamWriter log_writer = new StreamWriter(log_fs_name, true, Encoding.Default);
-                    log_writer.WriteLine(DateTime.Now.ToString() + " : SET new static LAN IP with   " + ip_0);
-                    log_writer.Close();
-                }
+                StreamWriter log_writer = new StreamWriter(log_fs_name, true, Encoding.Default);
+                log_writer.WriteLine(DateTime.Now.ToString() + " : SET new static LAN IP with   " + ip_0);
+                log_writer.Close();
                 output = await Async("AT+MNLANDHCP=lan,1," + ip_dhcp_0 + "," + num_of_dhcp_addr.ToString() + ",720");
                 configbox.AppendText("SET DHCP\n");
                 if (Regex.IsMatch(output, "OK") == true)
