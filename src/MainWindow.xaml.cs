@@ -1256,8 +1256,8 @@ namespace WpfApplication1
                 return;
             if (connect_success)
             {
-                int band = EMI.SelectedIndex;
-                string input_chars = "AT+MWEMINF=" + band.ToString();
+                int emi = EMI.SelectedIndex;
+                string input_chars = "AT+MWEMINF=" + emi.ToString();
                 string output = await Async(input_chars);
                 if (Regex.IsMatch(output, "OK") == true)
                     configbox.AppendText("OK : Set the RF band width rate PASSED\n");
@@ -1445,8 +1445,8 @@ namespace WpfApplication1
                 return;
             if (connect_success)
             {
-                int ret_band_to_set = baud.SelectedIndex;
-                string input_chars = "AT+MCBR2=" + ret_band_to_set.ToString();
+                int ret_baud_to_set = baud.SelectedIndex;
+                string input_chars = "AT+MCBR2=" + ret_baud_to_set.ToString();
                 string output = await Async(input_chars);
                 if (Regex.IsMatch(output, "OK") == true)
                     configbox.AppendText("OK : Set the serial baud rate PASSED\n");
@@ -1472,8 +1472,8 @@ namespace WpfApplication1
                 return;
             if (connect_success)
             {
-                int ret_band_to_set = baud2.SelectedIndex;
-                string input_chars = "AT+MUSBBR=0," + ret_band_to_set.ToString();
+                int ret_baud_to_set = baud2.SelectedIndex;
+                string input_chars = "AT+MUSBBR=0," + ret_baud_to_set.ToString();
                 string output = await Async(input_chars);
                 if (Regex.IsMatch(output, "OK") == true)
                     configbox.AppendText("OK : Set the serial baud2 rate PASSED\n");
@@ -1497,9 +1497,9 @@ namespace WpfApplication1
                 return;
             if (connect_success)
             {
-                int txr = data_mode.SelectedIndex;
+                int mode = data_mode.SelectedIndex;
 
-                string input_chars = "AT+MCDM2=" + txr.ToString();
+                string input_chars = "AT+MCDM2=" + mode.ToString();
                 string output = await Async(input_chars);
                 if (Regex.IsMatch(output, "OK") == true)
                     configbox.AppendText("OK : Set the RF TX rate PASSED\n");
