@@ -1811,8 +1811,8 @@ namespace WpfApplication1
             string RegexStr1_2 = @"\n";
             string RegexStr2_1 = @":";
             string RegexStr2_2 = @"\n";
-            bool real_mimo_cmp0 = false;
-            bool real_mimo_cmp1 = false;
+            bool rxdiv_answered = false;
+            bool mimo_answered = false;
             bool rf_connect_broken = true;
             bool rf_no_response_happened = false;
             int init_disp_time = 3;
@@ -1820,11 +1820,11 @@ namespace WpfApplication1
             while (auto_status_enabled == true)
             {
 
-                if (real_mimo_cmp0 == true)
+                if (rxdiv_answered == true)
                 {
                     RegexStr0_6 = @"MWRXDIV:.+1.+-";
                 }
-                else if (real_mimo_cmp1 == true)
+                else if (mimo_answered == true)
                 {
                     RegexStr0_6 = @"MIMO:.+1.+-";
                 }
@@ -1928,7 +1928,7 @@ namespace WpfApplication1
                     rf_tblk_5.Text = "RF EMI";
                     rf_tblk_6.Text = "RF AUTO_RATE";
                 }
-                if ((real_mimo_cmp0 != true) && (real_mimo_cmp1 != true))
+                if ((rxdiv_answered != true) && (mimo_answered != true))
                 {
                     output1_1 = await Async("AT+MWRXDIV");
                     if (output1_1.Length == 0)  //2016-07-22 
@@ -1940,11 +1940,11 @@ namespace WpfApplication1
                     }
                     if (Regex.IsMatch(output1_1, "OK") == true)
                     {
-                        real_mimo_cmp0 = true;
+                        rxdiv_answered = true;
                     }
                     else
                     {
-                        real_mimo_cmp0 = false; //2016-12-28
+                        rxdiv_answered = false; //2016-12-28
                     }
                     output1_1 = await Async("AT+MWMIMO");
                     if (output1_1.Length == 0)  //2016-07-22 
@@ -1956,20 +1956,20 @@ namespace WpfApplication1
                     }
                     if (Regex.IsMatch(output1_1, "OK") == true)
                     {
-                        real_mimo_cmp1 = true;
+                        mimo_answered = true;
                     }
                     else
                     {
-                        real_mimo_cmp1 = false; //2016-12-28
+                        mimo_answered = false; //2016-12-28
                     }
                 }
                 else
                 {
-                    if (real_mimo_cmp0 == true)
+                    if (rxdiv_answered == true)
                     {
                         output1_1 = await Async("AT+MWRXDIV");
                     }
-                    else if (real_mimo_cmp1 == true)
+                    else if (mimo_answered == true)
                     {
                         output1_1 = await Async("AT+MWMIMO");
                     }
@@ -1989,7 +1989,7 @@ namespace WpfApplication1
                         output1 = output1 + "MIMO OK\n";
                     }
                 }
-                real_mimo = real_mimo_cmp1;
+                real_mimo = mimo_answered;
                 output1_1 = await Async("AT+MWDISTANCE");
                 str_1 = spl_regex.Split(output1_1);
                 foreach (string str in str_1)
@@ -2125,11 +2125,11 @@ namespace WpfApplication1
                         output_7 = await Async("AT+MCBR2");
                         output_8 = await Async("AT+MCDF2");
                         output_81 = await Async("AT+MCDM2");
-                        if (real_mimo_cmp0 == true)
+                        if (rxdiv_answered == true)
                         {
                             output_9 = await Async("AT+MWRXDIV1");
                         }
-                        else if (real_mimo_cmp1 == true)
+                        else if (mimo_answered == true)
                         {
                             output_9 = await Async("AT+MWMIMO");
                         }
@@ -2145,11 +2145,11 @@ namespace WpfApplication1
                         Match mc8 = Regex.Match(output_8, @"CDF2.*:[\s]*(?<key8>\d+)\s*");
                         Match mc81 = Regex.Match(output_81, @"CDM2.*:[\s]*(?<key81>\d+)\s*");
                         Match mc9 = null;
-                        if (real_mimo_cmp0 == true)
+                        if (rxdiv_answered == true)
                         {
                             mc9 = Regex.Match(output_9, @"MWRXDIV:[\s]*(?<key9>\d+)\s*");
                         }
-                        else if (real_mimo_cmp1 == true)
+                        else if (mimo_answered == true)
                         {
                             mc9 = Regex.Match(output_9, @"MIMO:[\s]*(?<key9>\d+)\s*");
                         }
