@@ -549,14 +549,14 @@ namespace WpfApplication1
                     configbox.AppendText("ERROR : Set the lan static FAILED\n");
 
                 //write softdog log file
-                string log_fs_name = "TDD_IP_log.txt";
-                if (false == File.Exists(log_fs_name))
+                string lan_log_fs_name = "TDD_IP_log.txt";
+                if (false == File.Exists(lan_log_fs_name))
                 {
-                    FileStream log_fs = File.Create(log_fs_name);
+                    FileStream log_fs = File.Create(lan_log_fs_name);
 
                     log_fs.Close();
                 }
-                StreamWriter log_writer = new StreamWriter(log_fs_name, true, Encoding.Default);
+                StreamWriter log_writer = new StreamWriter(lan_log_fs_name, true, Encoding.Default);
                 log_writer.WriteLine(DateTime.Now.ToString() + " : SET new static LAN IP with   " + ip_0);
                 log_writer.Close();
                 output = await Async("AT+MNLANDHCP=lan,1," + ip_dhcp_0 + "," + num_of_dhcp_addr.ToString() + ",720");
